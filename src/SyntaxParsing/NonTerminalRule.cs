@@ -544,7 +544,7 @@ namespace Infragistics.SyntaxParsing
 
             // A null parent is treated as a terminal rule type, which matches neither Alternation
             // nor Concatenation.
-            SyntaxRuleType parentType = parent != null ? parent.RuleType : SyntaxRuleType.TerminalRule;
+            SyntaxRuleType parentType = parent != null ? parent.RuleType : SyntaxRuleType.Terminal;
 
             for (int i = 0, count = rules.Count; i < count; i++)
             {

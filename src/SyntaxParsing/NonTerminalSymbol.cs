@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Infragistics.Util;
 using System.Collections.ObjectModel;
 
 namespace Infragistics.SyntaxParsing

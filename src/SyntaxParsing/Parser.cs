@@ -534,10 +534,10 @@ namespace Infragistics.SyntaxParsing
                         result = false;
 
                         errorReason = endOfStream
-                            ? ParseErrorReason.InsufficientParseStream
+                            ? ParseErrorReason.EndOfStream
                             : matchResult == TerminalSymbolParseResult.MatchWithoutBoundary
-                            ? ParseErrorReason.MatchWithoutBoundary
-                            : ParseErrorReason.NoMatch;
+                            ? ParseErrorReason.NoParseBoundary
+                            : ParseErrorReason.Invalid;
                             
 
                         errorToken = ParseTreeTokenBase.CreateFailure(this.parseTree, this.scanner.CharPos, terminalRule, null, errorReason);
@@ -896,7 +896,7 @@ namespace Infragistics.SyntaxParsing
             if (ts != null && (object)ts == (object)this.grammar.WhitespaceRegexSymbol)
                 return 0;
 
-            if (this.grammar.WhitespaceParsingMode == ParseWhitespaceMode.RegexMatch)
+            if (this.grammar.WhitespaceParsingMode == WhitespaceParsingMode.Automatic)
             {
                 string matchValue = null;
                 TerminalSymbolParseResult matchResult = this.grammar.WhitespaceRegexSymbol.ParseHelper(this.scanner.Input, null, false, out matchValue);

@@ -91,7 +91,7 @@ namespace Infragistics.SyntaxParsing
                     // Checked and compiled before storing, so an invalid pattern throws and the
                     // previous pattern stays in place.
                     if (string.IsNullOrEmpty(value) == false)
-                        TerminalSymbol.VerifyRegex(value, TerminalSymbolComparison.RegularExpression, ref this.regex);
+                        TerminalSymbol.VerifyRegex(value, TerminalSymbolComparison.RegularExpression, out this.regex);
 
                     this.pattern = value;
                 }

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Collections.Generic;
-using Infragistics.SyntaxParsing.Extensions;
 using System.IO;
 using System.Reflection;
 using System.ComponentModel;
@@ -2065,7 +2064,7 @@ namespace Infragistics.SyntaxParsing.Importing
 				{
 					name = item.Key;
 					symbol = item.Value;
-					tokenType = symbol is TerminalSymbol ? StatementTokenType.TerminalSymbol : StatementTokenType.NonTerminal;
+					tokenType = symbol is TerminalSymbol ? StatementTokenType.TerminalSymbol : StatementTokenType.NonTerminalSymbol;
 				}
 			}
 

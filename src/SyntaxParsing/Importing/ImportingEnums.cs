@@ -49,6 +49,19 @@ namespace Infragistics.SyntaxParsing.Importing
     }
     #endregion //SpecialSequenceType Enum
 
+    #region StatementTokenArity Enum
+
+    /// <summary>
+    /// The number of operands an operator takes; the values agree with StatementToken.GetArity.
+    /// </summary>
+    internal enum StatementTokenArity
+    {
+        None,
+        Unary,
+        Binary
+    }
+    #endregion //StatementTokenArity Enum
+
     #region StatementTokenType Enum
 
     /// <summary>
