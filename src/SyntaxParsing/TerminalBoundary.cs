@@ -312,7 +312,7 @@ namespace Infragistics.SyntaxParsing
         #region Methods (Internal)
 
         /// <summary>
-        /// Symbols are looked up in the destination collection by the source symbol's Value, so an
+        /// Symbols are looked up in the destination collection by the source symbol's Name, so an
         /// entry under that key must already exist there. The cached regex is reset to match the
         /// copied pattern.
         /// </summary>
@@ -326,7 +326,7 @@ namespace Infragistics.SyntaxParsing
                 List<TerminalSymbol> sourceTerminalSymbols = source.TerminalSymbolList;
                 foreach (TerminalSymbol sourceTerminalSymbol in sourceTerminalSymbols)
                 {
-                    TerminalSymbol terminalSymbol = terminalSymbols[sourceTerminalSymbol.Value];
+                    TerminalSymbol terminalSymbol = terminalSymbols[sourceTerminalSymbol.Name];
                     this.TerminalSymbolList.Add(terminalSymbol);
                 }
             }

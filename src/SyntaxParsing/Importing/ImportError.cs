@@ -38,8 +38,8 @@ namespace Infragistics.SyntaxParsing.Importing
             {
                 int column;
                 // The line and column come from the input text before the error's position, so
-                // CharacterPosition must be within the input.
-                string s = this.importer.Input.Substring(0, this.CharacterPosition);
+                // CharacterPosition must be within the input; an importer given no input has none.
+                string s = (this.importer.Input ?? string.Empty).Substring(0, this.CharacterPosition);
                 int lineNumber = Utilities.GetLineNumber(s, this.importer.NewLine, out column);
                 string format = SR.GetString("ImportError_Description");
                 return String.Format(format, lineNumber, column, this.reason);

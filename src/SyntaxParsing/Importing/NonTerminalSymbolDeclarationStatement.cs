@@ -345,16 +345,16 @@ namespace Infragistics.SyntaxParsing.Importing
 
                 if (group != null)
                 {
-                    // Perform transform...
-                    if (group.CanTransform)
-                        tokenList[i] = OperationGroup.Transform(group);
-
-                    // Recurse...
+                    // Recurse first, so the group's contents are final when it is transformed...
                     if (group.HasTokens)
                     {
                         List<StatementToken> lst = group.GetTokenList();
                         this.TransformGroups(group, ref lst);
                     }
+
+                    // Perform transform...
+                    if (group.CanTransform)
+                        tokenList[i] = OperationGroup.Transform(group);
                 }
             }
 
