@@ -738,9 +738,10 @@ namespace Infragistics.SyntaxParsing
 					// We need to clear the whitespace symbol as well.
 					//
 					this.whitespaceRegexPattern = value;
-					// The cached whitespace symbol was built from the old pattern, so it is
-					// dropped and rebuilt lazily.
+					// The cached whitespace symbol and the default boundaries were built from the
+					// old pattern, so they are dropped and rebuilt lazily.
 					this.whitespaceRegexSymbol = null;
+					this.ResetDefaultTerminalBoundaryList();
 
 					this.BumpVersion();
 				}

@@ -112,12 +112,13 @@ namespace Infragistics.SyntaxParsing
             bool success = this.Analyze(this.parseTree, callStack, startRule, true, ref nodes, ref endOfStream, out returnTo);
 
             // Leftover input after the start rule may be priority symbols or whitespace. Those are
-            // consumed before any remainder is reported as an error.
+            // consumed before any remainder is reported as an error. Whitespace goes first, since a
+            // priority non-terminal is tried only when its first terminal matches at the position.
             if (!this.IsExhausted)
             {
-                this.HandlePrioritySymbols(this.parseTree, callStack, startRule, ref nodes, ref endOfStream);
-
                 this.HandleWhitespace(this.parseTree);
+
+                this.HandlePrioritySymbols(this.parseTree, callStack, startRule, ref nodes, ref endOfStream);
 
                 this.VerifyUnconsumedContent(this.parseTree, nodes, startRule);
             }
@@ -851,7 +852,7 @@ namespace Infragistics.SyntaxParsing
                 case SyntaxRuleType.Negation:
                     ParseNode node;
                     ParseTreeTokenBase lastToken = ParseNodesCollection.GetLastToken(nodes, out node);
-                    if (lastToken != null && node.ParentCollection != null)
+                    if (lastToken != null)
                     {
                         errorToken = (ErrorToken)lastToken.CreateFailure(ParseErrorReason.Negation);
                         node.Token = errorToken;

@@ -2323,7 +2323,8 @@ namespace Infragistics.SyntaxParsing.Importing
 					break;
 
 				lineCount++;
-				previousNewLinePosition = newLineIndex;
+				// A line starts just after its newline.
+				previousNewLinePosition = newLineIndex + this.NewLine.Length;
 			}
 
 			column = charPos - previousNewLinePosition + 1;
