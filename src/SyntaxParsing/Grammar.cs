@@ -478,12 +478,15 @@ namespace Infragistics.SyntaxParsing
 			set
 			{
 				this.startSymbol = value;
-				this.BumpVersion();
+				// The start rule, the active terminals and the boundaries were built from the old
+				// start symbol.
+				this.startSymbolRule = null;
+				this.OnRulesCollectionChanged();
 			}
 		}
         /// <summary>
-        /// Built lazily from StartSymbol and cached. The setter on StartSymbol does not clear it,
-        /// while Reset and InitializeFrom do. It stays null while no start symbol exists.
+        /// Built lazily from StartSymbol and cached. The setter on StartSymbol, Reset and
+        /// InitializeFrom clear it. It stays null while no start symbol exists.
         /// </summary>
         internal NonTerminalRule StartSymbolRule
 		{
@@ -941,14 +944,14 @@ namespace Infragistics.SyntaxParsing
             // The start symbol must not be referenced by other non-terminal symbols.
             this.VerifyStartSymbol();
 
-            // The rule tree is verified only once per change. The flag is cleared before
-            // verifying, so if verification throws, later parses skip it until the rules change
-            // again.
+            // The rule tree is verified only once per change. The flag is cleared after
+            // verifying, so a rule tree that fails verification is verified again on the next
+            // parse.
             if (this.verifyRuleTree)
             {
-                this.verifyRuleTree = false;
-
                 SyntaxRulesCollection.VerifyRuleTree(this.StartSymbolRule);
+
+                this.verifyRuleTree = false;
             }
 
             // Records the newline style of this input. NewLine falls back to it when no explicit
@@ -1349,7 +1352,7 @@ namespace Infragistics.SyntaxParsing
 
 			// retrieve the grammar definition text from the file
 			//
-			string grammarDefinition = TextFromFile(filename, Encoding.Unicode);
+			string grammarDefinition = TextFromFile(filename, Encoding.UTF8);
 
 			// import the grammar from the specified importer
 			//
@@ -1371,7 +1374,7 @@ namespace Infragistics.SyntaxParsing
 
 			// retrieve the grammar definition text from the file
 			//
-			string grammarDefinition = TextFromFile(filename, Encoding.Unicode);
+			string grammarDefinition = TextFromFile(filename, Encoding.UTF8);
 
 			// import the grammar from the specified importer
 			//
@@ -1424,7 +1427,7 @@ namespace Infragistics.SyntaxParsing
         /// <seealso cref="Import(string, GrammarDefinitionFormat)"/>
         public ImportResult ImportFromFile(string filename, GrammarDefinitionFormat format)
 		{
-			string grammarDefinition = TextFromFile(filename, Encoding.Unicode);
+			string grammarDefinition = TextFromFile(filename, Encoding.UTF8);
 
 			return this.Import(grammarDefinition, format);
 		}
@@ -1479,9 +1482,11 @@ namespace Infragistics.SyntaxParsing
 				this.RaiseImportComplete(importer.Grammar);
 			}
 
-			// initialize this grammar with the contents of the imported one
+			// initialize this grammar with the contents of the imported one; a failed import
+			// leaves this grammar as it was
 			//
-			this.InitializeFrom(importer.Grammar);
+			if (result.Success == true)
+				this.InitializeFrom(importer.Grammar);
             
 			return result;
 		}
@@ -1494,7 +1499,7 @@ namespace Infragistics.SyntaxParsing
 		/// <summary>
 		/// A missing file raises FileNotFoundException. Any read failure is wrapped in an exception
 		/// that names the file and keeps the original as the inner exception. The text is read as
-		/// UTF-16 (Encoding.Unicode).
+		/// UTF-8 unless a byte order mark names another encoding.
 		/// </summary>
 		private static string TextFromFile(string filename, Encoding encoding)
 		{

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Threading;
 
 namespace Infragistics.SyntaxParsing
 {
@@ -21,6 +22,10 @@ namespace Infragistics.SyntaxParsing
         private List<NonTerminalSymbol> circularReferences;
         private TerminalSymbol requiredTerminalSymbol;
         private Dictionary<NonTerminalSymbol,bool> circularReferenceCache;
+        // Bumped on every change to any symbol's circular references; a cache built under an
+        // older value may hold stale answers for this or a reachable symbol.
+        private static int circularReferencesVersion;
+        private int circularReferenceCacheVersion;
 
         private List<NonTerminalSymbol> referencingSymbols;
         private int referencingSymbolsVersion;
@@ -134,6 +139,8 @@ namespace Infragistics.SyntaxParsing
             {
                 if (this.circularReferences != null)
                     this.circularReferences.Clear();
+
+                Interlocked.Increment(ref NonTerminalSymbol.circularReferencesVersion);
             }
 
             internal void AddCircularReferences(IEnumerable<NonTerminalSymbol> references)
@@ -151,7 +158,10 @@ namespace Infragistics.SyntaxParsing
 
                 // Duplicates are skipped, so repeated adds leave the list unchanged.
                 if (!circularReferences.Contains(reference))
+                {
                     circularReferences.Add(reference);
+                    Interlocked.Increment(ref NonTerminalSymbol.circularReferencesVersion);
+                }
 
                 // References are kept in both directions: adding B to A also adds A to B, and the
                 // false flag stops that second call from recursing back. A self reference is
@@ -179,9 +189,10 @@ namespace Infragistics.SyntaxParsing
 
                 bool circularReference = false;
 
-                if (this.circularReferenceCache == null)
+                if (this.circularReferenceCache == null || this.circularReferenceCacheVersion != NonTerminalSymbol.circularReferencesVersion)
                 {
                     this.circularReferenceCache = new Dictionary<NonTerminalSymbol, bool>();
+                    this.circularReferenceCacheVersion = NonTerminalSymbol.circularReferencesVersion;
                 }
                 else
                 {

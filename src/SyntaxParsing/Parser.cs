@@ -719,7 +719,7 @@ namespace Infragistics.SyntaxParsing
                 returnTo = null;
             }
 
-            return abort;
+            return !abort;
         }
 
 

@@ -153,7 +153,7 @@ namespace Infragistics.SyntaxParsing
 		#region _MinimumOccurrences
 
 		/// <summary>
-		/// Defaults to exactly one occurrence: minimum 1, and a maximum of null, meaning no limit.
+		/// Defaults to exactly one occurrence: minimum 1 and maximum 1.
 		/// </summary>
 		internal virtual int _MinimumOccurrences
 		{
@@ -165,7 +165,7 @@ namespace Infragistics.SyntaxParsing
 
 		internal virtual int? _MaximumOccurrences
 		{
-			get { return null; }
+			get { return 1; }
 		}
 		#endregion //_MaximumOccurrences	
 	

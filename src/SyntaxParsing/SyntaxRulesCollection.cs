@@ -496,13 +496,15 @@ namespace Infragistics.SyntaxParsing
 							listTemp.Add(otherNonTerminalSymbol);
 						else
 						{
-							// listTemp grows while this loop runs; the Count bound is read again
-							// on each pass, so entries appended here are checked too, and one
-							// symbol can be appended more than once.
+							// The symbol is appended once, at the first kept entry that cannot
+							// reach it.
 							for (int j = 0; j < listTemp.Count; j++)
 							{
 								if (!table[listTemp[j]].ContainsKey(otherNonTerminalSymbol))
+								{
 									listTemp.Add(otherNonTerminalSymbol);
+									break;
+								}
 							}
 						}
 					}
@@ -864,7 +866,7 @@ namespace Infragistics.SyntaxParsing
 			Grammar grammar = nts != null ? nts.Grammar : null;
 
 			if (grammar != null && grammar.IsInParse)
-				throw new Exception(Shared.SR.GetString("Collection_Exception_ParseInProgress"));
+				throw new NotSupportedException(Shared.SR.GetString("Collection_Exception_ParseInProgress"));
 		}
 
 		#endregion // VerifyNotInAnalyze

@@ -84,7 +84,7 @@ namespace Infragistics.SyntaxParsing
             {
                 if (value != this.pattern)
                 {
-                    this.VerifyPropertySet("TerminalSymbols");
+                    this.VerifyPropertySet("Pattern");
 
                     this.regex = null;
 

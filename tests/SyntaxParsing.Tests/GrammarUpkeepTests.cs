@@ -115,6 +115,7 @@ namespace SyntaxParsing.Tests
             empty.StartSymbol = empty.NonTerminalSymbols.Add("s");
             empty.StartSymbol.Rules.AddOptionalRule();
             Assert.Equal("The rule 'Optional' does not begin with a terminal rule.", Assert.Throws<MissingTerminalRuleException>(() => empty.Parse("a")).Message);
+            Assert.Throws<MissingTerminalRuleException>(() => empty.Parse("a"));
 
             Grammar negationFirst = new Grammar();
             ConcatenationRule sequence = TreeHelper.StartConcatenation(negationFirst);
@@ -127,9 +128,10 @@ namespace SyntaxParsing.Tests
             TreeHelper.AddLiterals(both.Rules.AddConcatenationRule(), conjunction, "a", "b");
             Assert.Equal("A ConcatenationRule cannot be a descendant of a conjunction rule.", Assert.Throws<InvalidDescendantOfConjunctionRuleException>(() => conjunction.Parse("a b")).Message);
 
-            Grammar circular = new Grammar();
-            circular.Import("?START? s = \"a\" , x ;\nx = y , \"b\" | \"c\" ;\ny = x , \"d\" ;", GrammarDefinitionFormat.EBNF);
-            Assert.Equal("The non-terminal symbol 'x' refers back to itself through 'y' with no terminal symbol before the reference.", Assert.Throws<InvalidCircularReferenceException>(() => circular.Parse("a c")).Message);
+            // A failed import leaves the grammar as it was, so the importer's own grammar is parsed.
+            GrammarImporter circular = new GrammarImporter();
+            circular.Load("?START? s = \"a\" , x ;\nx = y , \"b\" | \"c\" ;\ny = x , \"d\" ;");
+            Assert.Equal("The non-terminal symbol 'x' refers back to itself through 'y' with no terminal symbol before the reference.", Assert.Throws<InvalidCircularReferenceException>(() => circular.Grammar.Parse("a c")).Message);
         }
     }
 }

@@ -60,7 +60,7 @@ namespace SyntaxParsing.Tests
             try
             {
                 File.WriteAllText(utf16, Small, Encoding.Unicode);
-                File.WriteAllText(utf8, Small, Encoding.UTF8);
+                File.WriteAllText(utf8, Small);
                 Grammar grammar = new Grammar();
 
                 Assert.True(grammar.ImportFromFile(utf16, GrammarDefinitionFormat.EBNF).Success);
@@ -69,6 +69,9 @@ namespace SyntaxParsing.Tests
                 Assert.True(new Grammar().Import(utf16, new GrammarImporter()).Success);
                 Assert.True(new GrammarImporter().LoadFromFile(utf16).Success);
                 Assert.True(new GrammarImporter().LoadFromFile(utf8, Encoding.UTF8).Success);
+                Assert.True(new Grammar().ImportFromFile(utf8, GrammarDefinitionFormat.EBNF).Success);
+                Assert.True(new Grammar().ImportFromFile(utf8, new GrammarImporter()).Success);
+                Assert.True(new Grammar().Import(utf8, new GrammarImporter()).Success);
                 Assert.Throws<FileNotFoundException>(() => grammar.ImportFromFile(utf16 + ".missing", GrammarDefinitionFormat.EBNF));
                 Assert.Throws<FileNotFoundException>(() => new GrammarImporter().LoadFromFile(utf16 + ".missing"));
             }
@@ -92,13 +95,17 @@ namespace SyntaxParsing.Tests
         [InlineData("?START? s = \"a\" \"b\" ;", ImportErrorReason.MissingOperator, 1, 17)]
         [InlineData("?START? s = \"a\" , ( \"b\" ;", ImportErrorReason.GroupingSymbolMismatch, 1, 18)]
         [InlineData("x ?TERMINAL_SYMBOL? = \"[\" ?REGEX? ;\n?START? s = x ;", ImportErrorReason.InvalidRegularExpression, 1, 23)]
+        [InlineData("x ?TERMINAL_SYMBOL? = \"a\" ;\nx = \"b\" ;\n?START? s = ( x ) ;", ImportErrorReason.DuplicateIdentifier, 2, 1)]
+        [InlineData("?START? s = , \"a\" | \"b\" ;", ImportErrorReason.MissingOperand, 1, 13)]
         [InlineData("?START? s = \"a\" , t ;\nt = - \"b\" ;", ImportErrorReason.NegationRuleIsFirstDescendant, 2, 1)]
         [InlineData("?START? s = ( \"a\" , \"b\" ) & \"c\" ;", ImportErrorReason.InvalidConjunctionRuleDescendant, 1, 9)]
         public void ImportErrorsGiveReasonAndPosition(string definition, ImportErrorReason reason, int line, int column)
         {
-            ImportResult result = new Grammar().Import(definition, GrammarDefinitionFormat.EBNF);
+            Grammar grammar = new Grammar();
+            ImportResult result = grammar.Import(definition, GrammarDefinitionFormat.EBNF);
 
             Assert.False(result.Success);
+            Assert.Equal(0, grammar.NonTerminalSymbols.Count);
             ImportError first = result.Errors[0];
             Assert.Equal(reason, first.Reason);
             Assert.Equal(line, first.LineNumber);
@@ -125,13 +132,16 @@ namespace SyntaxParsing.Tests
 
             Assert.Empty(TreeHelper.Errors(grammar.Parse("a b")));
             Assert.NotEmpty(TreeHelper.Errors(grammar.Parse("a c")));
+
+            Assert.True(grammar.Import("w ?TERMINAL_SYMBOL? = \"[a-z]+\" ?REGEX? ;\n?START? s = \"c\" , w - \"if\" , \";\" ;", GrammarDefinitionFormat.EBNF).Success);
+            Assert.Equal(ParseErrorReason.Negation, Assert.Single(TreeHelper.Errors(grammar.Parse("c if;"))).Reason);
         }
 
         [Fact]
         public void CustomNotationImportsItsOwnSyntax()
         {
             GrammarImporter importer = new GrammarImporter(new SlashNotation());
-            Assert.True(importer.Load("?START? s ::= \"a\" , ( \"b\" / \"c\" ) .").Success);
+            Assert.True(importer.Load("?START? s ::= \"a\" , << \"b\" / \"c\" >> .").Success);
             Assert.Empty(TreeHelper.Errors(importer.Grammar.Parse("a c")));
 
             Exception refused = Assert.Throws<Exception>(() => new GrammarImporter(new ClashingNotation()));
@@ -155,6 +165,11 @@ namespace SyntaxParsing.Tests
             Assert.IsType<TerminalSymbolDeclaration>(importer.FindSymbolDeclaration(importer.Grammar.TerminalSymbols["num"]));
             SyntaxRuleBase reference = ((ConcatenationRule)importer.Grammar.StartSymbol.Rules[0]).Rules[1];
             Assert.Equal(18, importer.TokenFromRule(reference).CharacterPosition);
+
+            Assert.Equal(2, importer.FindSymbolDeclaration(t).LineNumber);
+            ImportError duplicate = importer.Load("?START? s = \"a\" ;\n\n\ns = \"b\" ;").Errors[0];
+            Assert.Equal(4, duplicate.LineNumber);
+            Assert.Equal(1, duplicate.Column);
         }
 
         private class SlashNotation : GrammarNotation
@@ -164,6 +179,10 @@ namespace SyntaxParsing.Tests
             public override string EndOfStatementSymbol { get { return "."; } }
 
             public override string AlternationOperatorSymbol { get { return "/"; } }
+
+            public override string GroupingBlockOpeningSymbol { get { return "<<"; } }
+
+            public override string GroupingBlockClosingSymbol { get { return ">>"; } }
         }
 
         private class ClashingNotation : GrammarNotation

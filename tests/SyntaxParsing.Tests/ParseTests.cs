@@ -35,6 +35,11 @@ namespace SyntaxParsing.Tests
             Assert.Equal(2, tokens[5].Column);
             Assert.Same(grammar.StartSymbol, visited[0].Symbol);
             Assert.Equal(tokens.Count + 1, visited.Count);
+
+            NonTerminalSymbol other = grammar.NonTerminalSymbols.Add("other");
+            TreeHelper.AddLiterals(other.Rules.AddConcatenationRule(), grammar, "!");
+            grammar.StartSymbol = other;
+            Assert.Empty(TreeHelper.Errors(grammar.Parse("!")));
         }
 
         [Fact]
@@ -58,6 +63,16 @@ namespace SyntaxParsing.Tests
             Assert.Equal("Found unrecognized content at line 2 column 3", leftover.ToString());
             Assert.Same(ParseTree.Empty, grammar.Parse(null));
             Assert.Same(ParseTree.Empty, grammar.Parse(""));
+
+            // A symbol whose required terminal fails ends at once, and the rule around it goes on.
+            Grammar required = new Grammar();
+            ConcatenationRule outer = TreeHelper.StartConcatenation(required);
+            NonTerminalSymbol inner = required.NonTerminalSymbols.Add("inner");
+            outer.Rules.AddNonTerminalRule(inner);
+            TreeHelper.AddLiterals(outer, required, "c");
+            TreeHelper.AddLiterals(inner.Rules.AddConcatenationRule(), required, "a", "b");
+            inner.RequiredTerminalSymbol = required.TerminalSymbols["a"];
+            Assert.Equal(ParseErrorReason.Invalid, Assert.Single(TreeHelper.Errors(required.Parse("c"))).Reason);
         }
 
         [Fact]

@@ -587,6 +587,8 @@ namespace Infragistics.SyntaxParsing.Importing
 		{
 			// No need to reset the NewLine -- shouldn't change w/ Reset
 			this.startSymbolName = null;
+			// The newline offsets belong to the last input, so they are rebuilt for the next one.
+			this.newLines = null;
 
             if ( this.statements != null )
             	this.statements.Clear();
@@ -2051,7 +2053,9 @@ namespace Infragistics.SyntaxParsing.Importing
 					if ( symbols == null )
 						symbols = new Dictionary<string, Symbol>();
 
-					symbols.Add( kvp.Key, kvp.Value );
+					// As in ParseStatements, a non-terminal takes precedence over a terminal of the
+					// same name (a logged duplicate).
+					symbols[ kvp.Key ] = kvp.Value;
 				}
 			}
 

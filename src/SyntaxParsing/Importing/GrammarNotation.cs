@@ -314,8 +314,7 @@ namespace Infragistics.SyntaxParsing.Importing
             collectionA.Add(new string[] { "RegexIdentifier", definition.RegexIdentifier });
             collectionA.Add(new string[] { "IgnoreCaseIdentifier", definition.IgnoreCaseIdentifier });
             collectionA.Add(new string[] { "StartSymbolIdentifier", definition.StartSymbolIdentifier });
-            // GrammarNameIdentifier is not in this list, so a clash between it and another symbol
-            // or identifier passes this check.
+            collectionA.Add(new string[] { "GrammarNameIdentifier", definition.GrammarNameIdentifier });
             collectionA.Add(new string[] { "TerminalSymbolDeclarationIdentifier", definition.TerminalSymbolDeclarationIdentifier });
 
             // Keyed by value so a repeated value is found in one lookup; the stored name is the

@@ -339,9 +339,8 @@ namespace Infragistics.SyntaxParsing.Importing
                 StatementToken token = tokenList[i];
                 OperationGroup group = token as OperationGroup;
 
-                // Only the last token in the list decides whether the negation rules apply after
-                // the loop.
-                bNeg = token is NegationGroup;
+                // Any negation group in the list makes the negation rules apply after the loop.
+                bNeg |= token is NegationGroup;
 
                 if (group != null)
                 {
@@ -519,9 +518,9 @@ namespace Infragistics.SyntaxParsing.Importing
                     end = endIndex != null ? (int)endIndex : -1;
                 }
 
-            // Returns true whenever a range was found. The caller must also check start >= 0
-            // before changing the list.
-            return (rangeClosed || (start >= 0 && end >= 0)) ? true : false;
+            // Returns true whenever a range with a start was found. A binary operator at index 0
+            // has no left operand, so its range starts at -1 and is not returned.
+            return ((rangeClosed || end >= 0) && start >= 0) ? true : false;
         } 
         #endregion //GetRange
     }//class

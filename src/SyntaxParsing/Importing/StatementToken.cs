@@ -453,10 +453,9 @@ namespace Infragistics.SyntaxParsing.Importing
             while(mm.Success)
             {
                 matchingClosings++;
-                // Takes text up to and including one character of the close match, so a close
-                // symbol longer than one character is only partly included.
-                var usableString = input.Substring(currentIndex, mm.Index - currentIndex + 1);
-                currentIndex = mm.Index + 1;
+                // Takes text up to and including the whole close match.
+                var usableString = input.Substring(currentIndex, mm.Index - currentIndex + mm.Length);
+                currentIndex = mm.Index + mm.Length;
                 matchString.Append(usableString);
 
                 Int32 matchCount = 0;
