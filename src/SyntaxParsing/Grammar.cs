@@ -1480,13 +1480,12 @@ namespace Infragistics.SyntaxParsing
 				// ImportComplete receives the importer's grammar, not this one, and is raised
 				// before this grammar is filled.
 				this.RaiseImportComplete(importer.Grammar);
-			}
 
-			// initialize this grammar with the contents of the imported one; a failed import
-			// leaves this grammar as it was
-			//
-			if (result.Success == true)
+				// initialize this grammar with the contents of the imported one; a failed import
+				// leaves this grammar as it was
+				//
 				this.InitializeFrom(importer.Grammar);
+			}
             
 			return result;
 		}
