@@ -70,8 +70,6 @@ namespace Infragistics.SyntaxParsing
         {
             get
             {
-                string name = this.NonTerminalSymbol.Name;
-
                 if (this.firstTerminalHelper == null)
                 {
                     FirstTerminalHelper.Initialize(this, ref firstTerminalHelper);
@@ -480,7 +478,6 @@ namespace Infragistics.SyntaxParsing
                 // taken to be a terminal node.
                 if (helper.HasChildren == false)
                 {
-                    TerminalSymbol terminalSymbol = helper.TerminalRule.TerminalSymbol;
                     flatList.Add(helper);
 
                     continue;

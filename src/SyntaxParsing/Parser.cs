@@ -481,7 +481,7 @@ namespace Infragistics.SyntaxParsing
                         if (addPossibleNodes)
                             nodes.AddRange(possibleNodes2);
 
-                        if (breakOut || this.Abort(result, (NonTerminalRule)(rule as NonTerminalRule)) || endOfStream)
+                        if (breakOut || this.Abort(result, rule as NonTerminalRule) || endOfStream)
                             break;
 
                         // Only bounded repetitions count iterations toward the maximum.
@@ -629,7 +629,7 @@ namespace Infragistics.SyntaxParsing
 
                             possibleNodes1.AddRange(possibleNodes2);
 
-                            if (this.Abort(result, (NonTerminalRule)(rule as NonTerminalRule)))
+                            if (this.Abort(result, rule as NonTerminalRule))
                                 break;
 
                             if (this.HandleRequiredTerminalFailure(tempReturnTo, subRule, ref returnTo) == false)
@@ -854,7 +854,7 @@ namespace Infragistics.SyntaxParsing
                     ParseTreeTokenBase lastToken = ParseNodesCollection.GetLastToken(nodes, out node);
                     if (lastToken != null)
                     {
-                        errorToken = (ErrorToken)lastToken.CreateFailure(ParseErrorReason.Negation);
+                        errorToken = lastToken.CreateFailure(ParseErrorReason.Negation);
                         node.Token = errorToken;
                         ret = true;
                     }
@@ -966,10 +966,7 @@ namespace Infragistics.SyntaxParsing
 
                     if (tokenStored != null)
                     {
-                        string text1 = token.Text;
-                        string text2 = tokenStored.Text;
-
-                        if (string.Equals(text1, text2))
+                        if (string.Equals(token.Text, tokenStored.Text))
                             remove.Add(node);
                     }
                     else
@@ -1087,7 +1084,7 @@ namespace Infragistics.SyntaxParsing
                         return 0;
 
                     // Rounded to two places. For example, 2 passed out of 3 tokens gives 0.67.
-                    return Math.Round((double)this.passed / (double)total, 2);
+                    return Math.Round((double)this.passed / total, 2);
                 }
             }
 
@@ -1095,8 +1092,7 @@ namespace Infragistics.SyntaxParsing
             {
                 get
                 {
-                    double success = this.SuccessRatio;
-                    return 1.0 - success;
+                    return 1.0 - this.SuccessRatio;
                 }
             }
 

@@ -179,19 +179,9 @@ namespace Infragistics.SyntaxParsing
         /// </summary>
         IEnumerator<TerminalSymbol> IEnumerable<TerminalSymbol>.GetEnumerator()
         {
-            var values = this.Values;
-            var e = values.GetEnumerator();
-            try
+            foreach (TerminalSymbol symbol in this.Values)
             {
-                while (e.MoveNext())
-                {
-                    TerminalSymbol item = e.Current;
-                    yield return item;
-                }
-            }
-            finally
-            {
-                e.Dispose();
+                yield return symbol;
             }
         }
 

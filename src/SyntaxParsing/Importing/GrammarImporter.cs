@@ -2194,7 +2194,7 @@ namespace Infragistics.SyntaxParsing.Importing
 				{
 					int iFactor = 0;
 					if ( Int32.TryParse( mtemp.Value, out iFactor ) )
-						factor = new Nullable<int>( iFactor );
+						factor = iFactor;
 				}
 
 				token = StatementToken.Create( null, this, StatementTokenType.SyntacticFactor, match.Value, charPos ) as SyntacticFactor;

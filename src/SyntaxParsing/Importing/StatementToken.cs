@@ -254,9 +254,6 @@ namespace Infragistics.SyntaxParsing.Importing
 
             GrammarNotation notation = importer.Notation;
             String quote = notation.QuoteSymbol;
-            String specialSeq = notation.SpecialSequenceSymbol;
-            String cmtOpen = notation.CommentBlockOpeningSymbol;
-            String cmtClose = notation.CommentBlockClosingSymbol;
 
             // Whitespace is skipped first and charPos moves past it; any whitespace token it gives
             // is overwritten by the next parse.
@@ -578,7 +575,7 @@ namespace Infragistics.SyntaxParsing.Importing
             column = 0;
             // The statement's importer comes first, then the token's own importer; with neither,
             // line and column are 0.
-            GrammarImporter tmpImporter = this.statement != null ? this.statement.Importer : importer != null ? importer : null;
+            GrammarImporter tmpImporter = this.statement != null ? this.statement.Importer : importer;
             if (tmpImporter == null)
             {
                 return 0;
