@@ -180,7 +180,7 @@ namespace Infragistics.SyntaxParsing
 
         #region Private Vars
 
-        private SyntaxValidationErrorAction syntaxValidationErrorAction = SyntaxValidationErrorAction.Continue;
+        private SyntaxValidationErrorAction syntaxValidationErrorAction = DefaultSyntaxValidationErrorAction;
 
 		private bool verifyRuleTree = true;
 

@@ -537,7 +537,7 @@ namespace Infragistics.SyntaxParsing.Importing
 
         internal static Int32 GetArity(StatementToken token)
         {
-            return token != null ? GetArity(token.TokenType) : 0;
+            return token != null ? GetArity(token.TokenType) : (int)StatementTokenArity.None;
         }
 
         /// <summary>
@@ -550,18 +550,18 @@ namespace Infragistics.SyntaxParsing.Importing
             {
                 case StatementTokenType.NegationOperator:
                 case StatementTokenType.SyntacticFactor:
-                    return 1;
+                    return (int)StatementTokenArity.Unary;
 
                 case StatementTokenType.AlternationOperator:
                 case StatementTokenType.ConcatenationOperator:
                 case StatementTokenType.ConjunctionOperator:
-                    return 2;
+                    return (int)StatementTokenArity.Binary;
 
                 default:
                     break;
             }
 
-            return 0;
+            return (int)StatementTokenArity.None;
         }
 
         /// <summary>
