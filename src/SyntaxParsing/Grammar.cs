@@ -329,9 +329,9 @@ namespace Infragistics.SyntaxParsing
 				if (caller != null && symbol.Equals(caller))
 					continue;
 
-                string errorMessage = null;
-                // Only match or no-match matters here. The error message is ignored.
-                TerminalSymbolParseResult result = symbol.ParseHelper(input, null, false, out errorMessage);
+                string match = null;
+                // Only match or no-match matters here. The matched text is ignored.
+                TerminalSymbolParseResult result = symbol.ParseHelper(input, null, false, out match);
 
                 if (result != TerminalSymbolParseResult.NoMatch)
                 {
@@ -516,9 +516,9 @@ namespace Infragistics.SyntaxParsing
             if (startSymbol == null || table == null)
                 return false;
 
-            Dictionary<NonTerminalSymbol, object> reference = new Dictionary<NonTerminalSymbol, object>();
+            Dictionary<NonTerminalSymbol, object> alreadyProcessed = new Dictionary<NonTerminalSymbol, object>();
 
-            BuildActiveTerminalSymbolsTableHelper(startSymbol.Rules, reference, this.activeTerminalSymbols);
+            BuildActiveTerminalSymbolsTableHelper(startSymbol.Rules, alreadyProcessed, this.activeTerminalSymbols);
 
             return true;
         }
@@ -1168,7 +1168,7 @@ namespace Infragistics.SyntaxParsing
 
         #region Internal
 
-        #region HasEvent
+        #region HasListeners
         /// <summary>
         /// The event list is checked without forcing it to be created, so a grammar with no
         /// handlers never allocates one.
@@ -1177,7 +1177,7 @@ namespace Infragistics.SyntaxParsing
         {
             return this.events != null && this.events[eventId] != null;
         }
-		#endregion //HasEvent
+		#endregion //HasListeners
 
 		#region OnRulesCollectionChanged
 		/// <summary>

@@ -571,9 +571,9 @@ namespace Infragistics.SyntaxParsing
                 // Stops below the top level once a node has been found and both this item and
                 // every enclosing rule are required, unless the parent is an alternation. In that
                 // case nothing after this item can come first.
-                bool l2 = list.Count == 0 || parentIsRequired || rulesRequired == false ||
+                bool stopHere = list.Count == 0 || parentIsRequired || rulesRequired == false ||
                           IsRuleRequired(sr) == false || parentType == SyntaxRuleType.Alternation ? false : true;
-                if (l2)
+                if (stopHere)
                     return;
 
                 // In a concatenation a terminal consumes input, so later siblings cannot be first.

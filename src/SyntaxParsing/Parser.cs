@@ -960,9 +960,9 @@ namespace Infragistics.SyntaxParsing
                 {
                     ParseTreeTokenBase tokenStored = null;
 
-                    ParseNode tempParseNodeStored = null;
-                    table.TryGetValue(token.CharacterPosition, out tempParseNodeStored);
-                    tokenStored = tempParseNodeStored != null ? tempParseNodeStored.Token : null;
+                    ParseNode nodeStored = null;
+                    table.TryGetValue(token.CharacterPosition, out nodeStored);
+                    tokenStored = nodeStored != null ? nodeStored.Token : null;
 
                     if (tokenStored != null)
                     {

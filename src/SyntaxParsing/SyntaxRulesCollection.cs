@@ -484,7 +484,7 @@ namespace Infragistics.SyntaxParsing
 				if (nts.HasCircularReference)
 				{
 					List<NonTerminalSymbol> circularReferenceList = nts.CircularReferenceList;
-					List<NonTerminalSymbol> listTemp = new List<NonTerminalSymbol>();
+					List<NonTerminalSymbol> keptReferences = new List<NonTerminalSymbol>();
 
 					for (int i = 0; i < circularReferenceList.Count; i++)
 					{
@@ -492,17 +492,17 @@ namespace Infragistics.SyntaxParsing
 
 						// The first entry is always kept; later entries are tested against the
 						// entries already kept.
-						if (listTemp.Count == 0)
-							listTemp.Add(otherNonTerminalSymbol);
+						if (keptReferences.Count == 0)
+							keptReferences.Add(otherNonTerminalSymbol);
 						else
 						{
 							// The symbol is appended once, at the first kept entry that cannot
 							// reach it.
-							for (int j = 0; j < listTemp.Count; j++)
+							for (int j = 0; j < keptReferences.Count; j++)
 							{
-								if (!table[listTemp[j]].ContainsKey(otherNonTerminalSymbol))
+								if (!table[keptReferences[j]].ContainsKey(otherNonTerminalSymbol))
 								{
-									listTemp.Add(otherNonTerminalSymbol);
+									keptReferences.Add(otherNonTerminalSymbol);
 									break;
 								}
 							}
@@ -512,7 +512,7 @@ namespace Infragistics.SyntaxParsing
 					// CircularReferenceList is read fresh here, so the filtered result replaces
 					// the contents of the same list object.
 					nts.CircularReferenceList.Clear();
-					nts.CircularReferenceList.AddRange(listTemp);
+					nts.CircularReferenceList.AddRange(keptReferences);
 				}
 			}
 		}
@@ -590,14 +590,14 @@ namespace Infragistics.SyntaxParsing
 					terminalSymbolEncountered = true;
 				else
 				{
-					NonTerminalSymbol temp = symbol as NonTerminalSymbol;
+					NonTerminalSymbol descendant = symbol as NonTerminalSymbol;
 
-					if (temp != null)
+					if (descendant != null)
 					{
-						if (temp.Equals(nonTerminalSymbol))
+						if (descendant.Equals(nonTerminalSymbol))
 							break;
 
-						otherNonTerminalSymbol = temp;
+						otherNonTerminalSymbol = descendant;
 					}
 				}
 			}
@@ -837,12 +837,12 @@ namespace Infragistics.SyntaxParsing
 					throw new NegationRuleIsFirstDescendantException(rules.ParentRule, rule as NegationRule);
 				}
 
-				SyntaxRule rule2 = rule as SyntaxRule;
+				SyntaxRule syntaxRule = rule as SyntaxRule;
 
 				// NonTerminalRule bodies are skipped; they are checked through their own symbols.
-				if (rule2 != null && rule is NonTerminalRule == false && rule2.HasRules)
+				if (syntaxRule != null && rule is NonTerminalRule == false && syntaxRule.HasRules)
 				{
-					VerifyNegationRules(rule2.Rules);
+					VerifyNegationRules(syntaxRule.Rules);
 				}
 			}
 		}
@@ -967,15 +967,15 @@ namespace Infragistics.SyntaxParsing
 					if (ntr != null)
 						AddCircularReference(ntr, ref circularReferences);
 
-					SyntaxRulesCollection rulesTemp = sr != null && sr.HasRules ? sr.Rules : null;
+					SyntaxRulesCollection childRules = sr != null && sr.HasRules ? sr.Rules : null;
 
-					if (rulesTemp != null)
+					if (childRules != null)
 					{
 						// The loop variable is not used. Each pass repeats the same search from
 						// index 0, and an unsuccessful search is run once per child.
-						foreach (SyntaxRuleBase ruleTemp in rulesTemp)
+						foreach (SyntaxRuleBase childRule in childRules)
 						{
-							TerminalRule ret = GetFirstTerminal(rulesTemp, 0, circularReferences);
+							TerminalRule ret = GetFirstTerminal(childRules, 0, circularReferences);
 							
 							if (ret != null)
 								return ret;
