@@ -234,13 +234,13 @@ namespace Infragistics.SyntaxParsing.Importing
 			{
 				if ( this.regexGrouping == null )
 				{
-					String escapedSymbol0 = this.notationDefinition.GroupingBlockOpeningSymbol;
-					String escapedSymbol1 = this.notationDefinition.GroupingBlockClosingSymbol;
+					String escapedOpening = this.notationDefinition.GroupingBlockOpeningSymbol;
+					String escapedClosing = this.notationDefinition.GroupingBlockClosingSymbol;
 
-					escapedSymbol0 = Regex.Escape( escapedSymbol0 );
-					escapedSymbol1 = Regex.Escape( escapedSymbol1 );
+					escapedOpening = Regex.Escape( escapedOpening );
+					escapedClosing = Regex.Escape( escapedClosing );
 
-					this.regexGrouping = new Regex( String.Format( GrammarImporter.pattern_Grouping, escapedSymbol0, escapedSymbol1 ) );
+					this.regexGrouping = new Regex( String.Format( GrammarImporter.pattern_Grouping, escapedOpening, escapedClosing ) );
 				}
 
 				return this.regexGrouping;
@@ -255,13 +255,13 @@ namespace Infragistics.SyntaxParsing.Importing
 			{
 				if ( this.regexOptionalGrouping == null )
 				{
-					String escapedSymbol0 = this.notationDefinition.OptionalBlockOpeningSymbol;
-					String escapedSymbol1 = this.notationDefinition.OptionalBlockClosingSymbol;
+					String escapedOpening = this.notationDefinition.OptionalBlockOpeningSymbol;
+					String escapedClosing = this.notationDefinition.OptionalBlockClosingSymbol;
 
-					escapedSymbol0 = Regex.Escape( escapedSymbol0 );
-					escapedSymbol1 = Regex.Escape( escapedSymbol1 );
+					escapedOpening = Regex.Escape( escapedOpening );
+					escapedClosing = Regex.Escape( escapedClosing );
 
-					this.regexOptionalGrouping = new Regex( String.Format( GrammarImporter.pattern_Grouping, escapedSymbol0, escapedSymbol1 ) );
+					this.regexOptionalGrouping = new Regex( String.Format( GrammarImporter.pattern_Grouping, escapedOpening, escapedClosing ) );
 				}
 
 				return this.regexOptionalGrouping;
@@ -276,13 +276,13 @@ namespace Infragistics.SyntaxParsing.Importing
 			{
 				if ( this.regexRepetitionGrouping == null )
 				{
-					String escapedSymbol0 = this.notationDefinition.RepetitionBlockOpeningSymbol;
-					String escapedSymbol1 = this.notationDefinition.RepetitionBlockClosingSymbol;
+					String escapedOpening = this.notationDefinition.RepetitionBlockOpeningSymbol;
+					String escapedClosing = this.notationDefinition.RepetitionBlockClosingSymbol;
 
-					escapedSymbol0 = Regex.Escape( escapedSymbol0 );
-					escapedSymbol1 = Regex.Escape( escapedSymbol1 );
+					escapedOpening = Regex.Escape( escapedOpening );
+					escapedClosing = Regex.Escape( escapedClosing );
 
-					this.regexRepetitionGrouping = new Regex( String.Format( GrammarImporter.pattern_Grouping, escapedSymbol0, escapedSymbol1 ) );
+					this.regexRepetitionGrouping = new Regex( String.Format( GrammarImporter.pattern_Grouping, escapedOpening, escapedClosing ) );
 				}
 
 				return this.regexRepetitionGrouping;
@@ -2091,10 +2091,10 @@ namespace Infragistics.SyntaxParsing.Importing
 
 			// tokenize
 			StatementToken token = null;
-			CommentBlock ccmt = null;
-			SpecialSequence css = null;
-			WhitespaceToken cwsp = null;
-			SymbolToken csymToken = null;
+			CommentBlock comment = null;
+			SpecialSequence specialSequence = null;
+			WhitespaceToken whitespaceToken = null;
+			SymbolToken symbolToken = null;
 			string consumed = null;
 
 			Dictionary<int, SymbolToken> symbolTokens = this.SymbolTokens;
@@ -2110,31 +2110,31 @@ namespace Infragistics.SyntaxParsing.Importing
 			// this.input.
 			while ( input.Length > 0 )
 			{
-				cwsp = this.ParseWhitespace( ref input, ref charPos );
-				if ( cwsp != null )
+				whitespaceToken = this.ParseWhitespace( ref input, ref charPos );
+				if ( whitespaceToken != null )
 				{
-					tokenList.Add( cwsp );
+					tokenList.Add( whitespaceToken );
 					continue;
 				}
 
-				ccmt = this.ParseComment( ref input, ref charPos );
-				if ( ccmt != null )
+				comment = this.ParseComment( ref input, ref charPos );
+				if ( comment != null )
 				{
-					tokenList.Add( ccmt );
+					tokenList.Add( comment );
 					continue;
 				}
 
-				css = this.ParseSpecialSequence( ref input, ref charPos );
-				if ( css != null )
+				specialSequence = this.ParseSpecialSequence( ref input, ref charPos );
+				if ( specialSequence != null )
 				{
-					tokenList.Add( css );
+					tokenList.Add( specialSequence );
 					continue;
 				}
 
-				if ( symbolTokens.TryGetValue( charPos, out csymToken ) )
+				if ( symbolTokens.TryGetValue( charPos, out symbolToken ) )
 				{
-					tokenList.Add( csymToken );
-					charPos += StatementToken.Consume( ref input, csymToken.Text.Length );
+					tokenList.Add( symbolToken );
+					charPos += StatementToken.Consume( ref input, symbolToken.Text.Length );
 					continue;
 				}
 
@@ -2166,8 +2166,8 @@ namespace Infragistics.SyntaxParsing.Importing
 				}
 			}
 
-			foreach ( StatementToken token2 in tokenList )
-				token2.InitializeImporter( this );
+			foreach ( StatementToken listedToken in tokenList )
+				listedToken.InitializeImporter( this );
 		}
 		#endregion // CreateTokens
 
@@ -2189,11 +2189,11 @@ namespace Infragistics.SyntaxParsing.Importing
 
 				// Get the number preceding the operator.
 				//
-				Match mtemp = this.RegexInteger.Match( match.Value );
-				if ( mtemp.Success )
+				Match integerMatch = this.RegexInteger.Match( match.Value );
+				if ( integerMatch.Success )
 				{
 					int iFactor = 0;
-					if ( Int32.TryParse( mtemp.Value, out iFactor ) )
+					if ( Int32.TryParse( integerMatch.Value, out iFactor ) )
 						factor = iFactor;
 				}
 
@@ -2210,7 +2210,7 @@ namespace Infragistics.SyntaxParsing.Importing
 		private StatementToken ParseOperator( ref string input, ref int charPos )
 		{
 			StatementToken token = null;
-			GrammarNotation notes = this.Notation;
+			GrammarNotation notation = this.Notation;
 
 			// This has to be checked first because of the concat.
 			// symbol in revisedebnf being the repetition operator and both need to 
@@ -2222,35 +2222,35 @@ namespace Infragistics.SyntaxParsing.Importing
 
 			// The following checks use StartsWith in this order, so when one symbol is a prefix of
 			// another the first listed wins.
-			if ( input.StartsWith( notes.AssignmentSymbol ) )
+			if ( input.StartsWith( notation.AssignmentSymbol ) )
 			{
-				token = new AssignmentToken( null, notes.AssignmentSymbol, charPos );
-				charPos += StatementToken.Consume( ref input, notes.AssignmentSymbol.Length );
+				token = new AssignmentToken( null, notation.AssignmentSymbol, charPos );
+				charPos += StatementToken.Consume( ref input, notation.AssignmentSymbol.Length );
 			}
-			else if ( input.StartsWith( notes.EndOfStatementSymbol ) )
+			else if ( input.StartsWith( notation.EndOfStatementSymbol ) )
 			{
-				token = new EndOfStatementToken( null, notes.EndOfStatementSymbol, charPos );
-				charPos += StatementToken.Consume( ref input, notes.EndOfStatementSymbol.Length );
+				token = new EndOfStatementToken( null, notation.EndOfStatementSymbol, charPos );
+				charPos += StatementToken.Consume( ref input, notation.EndOfStatementSymbol.Length );
 			}
-			else if ( input.StartsWith( notes.AlternationOperatorSymbol ) )
+			else if ( input.StartsWith( notation.AlternationOperatorSymbol ) )
 			{
-				token = new AlternationOperator( null, notes.AlternationOperatorSymbol, charPos );
-				charPos += StatementToken.Consume( ref input, notes.AlternationOperatorSymbol.Length );
+				token = new AlternationOperator( null, notation.AlternationOperatorSymbol, charPos );
+				charPos += StatementToken.Consume( ref input, notation.AlternationOperatorSymbol.Length );
 			}
-			else if ( input.StartsWith( notes.ConcatenationOperatorSymbol ) )
+			else if ( input.StartsWith( notation.ConcatenationOperatorSymbol ) )
 			{
-				token = new ConcatenationOperator( null, notes.ConcatenationOperatorSymbol, charPos );
-				charPos += StatementToken.Consume( ref input, notes.ConcatenationOperatorSymbol.Length );
+				token = new ConcatenationOperator( null, notation.ConcatenationOperatorSymbol, charPos );
+				charPos += StatementToken.Consume( ref input, notation.ConcatenationOperatorSymbol.Length );
 			}
-			else if ( input.StartsWith( notes.ConjunctionOperatorSymbol ) )
+			else if ( input.StartsWith( notation.ConjunctionOperatorSymbol ) )
 			{
-				token = new ConjunctionOperator( null, notes.ConjunctionOperatorSymbol, charPos );
-				charPos += StatementToken.Consume( ref input, notes.ConjunctionOperatorSymbol.Length );
+				token = new ConjunctionOperator( null, notation.ConjunctionOperatorSymbol, charPos );
+				charPos += StatementToken.Consume( ref input, notation.ConjunctionOperatorSymbol.Length );
 			}
-			else if ( input.StartsWith( notes.NegationOperatorSymbol ) )
+			else if ( input.StartsWith( notation.NegationOperatorSymbol ) )
 			{
-				token = new NegationOperator( null, notes.NegationOperatorSymbol, charPos );
-				charPos += StatementToken.Consume( ref input, notes.NegationOperatorSymbol.Length );
+				token = new NegationOperator( null, notation.NegationOperatorSymbol, charPos );
+				charPos += StatementToken.Consume( ref input, notation.NegationOperatorSymbol.Length );
 			}
 			else
 			{
@@ -2258,12 +2258,12 @@ namespace Infragistics.SyntaxParsing.Importing
 				//
 				List<String> blockSyms = new List<String>( new string[] 
 				{ 
-					notes.GroupingBlockOpeningSymbol, 
-					notes.GroupingBlockClosingSymbol, 
-					notes.RepetitionBlockOpeningSymbol, 
-					notes.RepetitionBlockClosingSymbol, 
-					notes.OptionalBlockOpeningSymbol,
-					notes.OptionalBlockClosingSymbol
+					notation.GroupingBlockOpeningSymbol, 
+					notation.GroupingBlockClosingSymbol, 
+					notation.RepetitionBlockOpeningSymbol, 
+					notation.RepetitionBlockClosingSymbol, 
+					notation.OptionalBlockOpeningSymbol,
+					notation.OptionalBlockClosingSymbol
 				} );
 
 				// Opening and closing symbols of all three block kinds become BlockSymbol tokens

@@ -293,52 +293,52 @@ namespace Infragistics.SyntaxParsing.Importing
         {
             // Each entry pairs a property name with its current value; the name is only used in
             // the error message.
-            List<string[]> collectionA = new List<string[]>();
-            collectionA.Add(new string[] { "QuoteSymbol", definition.QuoteSymbol });
-            collectionA.Add(new string[] { "AssignmentSymbol", definition.AssignmentSymbol });
-            collectionA.Add(new string[] { "EndOfStatementSymbol", definition.EndOfStatementSymbol });
-            collectionA.Add(new string[] { "AlternationOperatorSymbol", definition.AlternationOperatorSymbol });
-            collectionA.Add(new string[] { "ConcatenationOperatorSymbol", definition.ConcatenationOperatorSymbol });
-            collectionA.Add(new string[] { "ConjunctionOperatorSymbol", definition.ConjunctionOperatorSymbol });
-            collectionA.Add(new string[] { "NegationOperatorSymbol", definition.NegationOperatorSymbol });
-            collectionA.Add(new string[] { "RepetitionOperatorSymbol", definition.RepetitionOperatorSymbol });
-            collectionA.Add(new string[] { "RepetitionBlockOpeningSymbol", definition.RepetitionBlockOpeningSymbol });
-            collectionA.Add(new string[] { "RepetitionBlockClosingSymbol", definition.RepetitionBlockClosingSymbol });
-            collectionA.Add(new string[] { "OptionalBlockOpeningSymbol", definition.OptionalBlockOpeningSymbol });
-            collectionA.Add(new string[] { "OptionalBlockClosingSymbol", definition.OptionalBlockClosingSymbol });
-            collectionA.Add(new string[] { "GroupingBlockOpeningSymbol", definition.GroupingBlockOpeningSymbol });
-            collectionA.Add(new string[] { "GroupingBlockClosingSymbol", definition.GroupingBlockClosingSymbol });
-            collectionA.Add(new string[] { "CommentBlockOpeningSymbol", definition.CommentBlockOpeningSymbol });
-            collectionA.Add(new string[] { "CommentBlockClosingSymbol", definition.CommentBlockClosingSymbol });
-            collectionA.Add(new string[] { "SpecialSequenceSymbol", definition.SpecialSequenceSymbol });
-            collectionA.Add(new string[] { "RegexIdentifier", definition.RegexIdentifier });
-            collectionA.Add(new string[] { "IgnoreCaseIdentifier", definition.IgnoreCaseIdentifier });
-            collectionA.Add(new string[] { "StartSymbolIdentifier", definition.StartSymbolIdentifier });
-            collectionA.Add(new string[] { "GrammarNameIdentifier", definition.GrammarNameIdentifier });
-            collectionA.Add(new string[] { "TerminalSymbolDeclarationIdentifier", definition.TerminalSymbolDeclarationIdentifier });
+            List<string[]> properties = new List<string[]>();
+            properties.Add(new string[] { "QuoteSymbol", definition.QuoteSymbol });
+            properties.Add(new string[] { "AssignmentSymbol", definition.AssignmentSymbol });
+            properties.Add(new string[] { "EndOfStatementSymbol", definition.EndOfStatementSymbol });
+            properties.Add(new string[] { "AlternationOperatorSymbol", definition.AlternationOperatorSymbol });
+            properties.Add(new string[] { "ConcatenationOperatorSymbol", definition.ConcatenationOperatorSymbol });
+            properties.Add(new string[] { "ConjunctionOperatorSymbol", definition.ConjunctionOperatorSymbol });
+            properties.Add(new string[] { "NegationOperatorSymbol", definition.NegationOperatorSymbol });
+            properties.Add(new string[] { "RepetitionOperatorSymbol", definition.RepetitionOperatorSymbol });
+            properties.Add(new string[] { "RepetitionBlockOpeningSymbol", definition.RepetitionBlockOpeningSymbol });
+            properties.Add(new string[] { "RepetitionBlockClosingSymbol", definition.RepetitionBlockClosingSymbol });
+            properties.Add(new string[] { "OptionalBlockOpeningSymbol", definition.OptionalBlockOpeningSymbol });
+            properties.Add(new string[] { "OptionalBlockClosingSymbol", definition.OptionalBlockClosingSymbol });
+            properties.Add(new string[] { "GroupingBlockOpeningSymbol", definition.GroupingBlockOpeningSymbol });
+            properties.Add(new string[] { "GroupingBlockClosingSymbol", definition.GroupingBlockClosingSymbol });
+            properties.Add(new string[] { "CommentBlockOpeningSymbol", definition.CommentBlockOpeningSymbol });
+            properties.Add(new string[] { "CommentBlockClosingSymbol", definition.CommentBlockClosingSymbol });
+            properties.Add(new string[] { "SpecialSequenceSymbol", definition.SpecialSequenceSymbol });
+            properties.Add(new string[] { "RegexIdentifier", definition.RegexIdentifier });
+            properties.Add(new string[] { "IgnoreCaseIdentifier", definition.IgnoreCaseIdentifier });
+            properties.Add(new string[] { "StartSymbolIdentifier", definition.StartSymbolIdentifier });
+            properties.Add(new string[] { "GrammarNameIdentifier", definition.GrammarNameIdentifier });
+            properties.Add(new string[] { "TerminalSymbolDeclarationIdentifier", definition.TerminalSymbolDeclarationIdentifier });
 
             // Keyed by value so a repeated value is found in one lookup; the stored name is the
             // first property that used that value.
-            Dictionary<string, string> collectionB = new Dictionary<string, string>();
-            string propName, val;
-            object[] parms;
-            foreach (string[] sa in collectionA)
+            Dictionary<string, string> propertyNamesByValue = new Dictionary<string, string>();
+            string propName, value;
+            object[] args;
+            foreach (string[] property in properties)
             {
-                propName = sa[0];
-                val = sa[1];
+                propName = property[0];
+                value = property[1];
                 // With two equal values the message names the later property first and the earlier
                 // one last, for example RepetitionOperatorSymbol and CommentBlockOpeningSymbol if
                 // both were "*".
-                if (collectionB.ContainsKey(val))
+                if (propertyNamesByValue.ContainsKey(value))
                 {
-                    parms = new object[] { propName, val, collectionB[val] };
+                    args = new object[] { propName, value, propertyNamesByValue[value] };
                     // An empty string is also a valid key, so two empty values are reported as
                     // duplicates as well. A null value makes ContainsKey throw
                     // ArgumentNullException instead.
-                    throw new Exception(SR.GetString("GrammarNotationDefinition_DuplicatePropertyValue", parms));
+                    throw new Exception(SR.GetString("GrammarNotationDefinition_DuplicatePropertyValue", args));
                 }
 
-                collectionB.Add(val, propName);
+                propertyNamesByValue.Add(value, propName);
             }
         }
         #endregion //VerifyPropertyValues

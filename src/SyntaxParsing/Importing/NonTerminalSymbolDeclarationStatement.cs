@@ -258,15 +258,15 @@ namespace Infragistics.SyntaxParsing.Importing
             tokenList.Clear();
             tokenList.AddRange(clone);
             OperationGroup group;
-            List<StatementToken> l;
+            List<StatementToken> groupTokens;
             // Groups are reduced after the outer level, including the groups just created from it.
             foreach (StatementToken token in tokenList)
             {
                 group = token as OperationGroup;
                 if (group != null)
                 {
-                    l = group.GetTokenList();
-                    Reduce(statement, ref l);
+                    groupTokens = group.GetTokenList();
+                    Reduce(statement, ref groupTokens);
                 }
             }
         }
@@ -333,22 +333,22 @@ namespace Infragistics.SyntaxParsing.Importing
         }
         internal void TransformGroups(OperationGroup parent, ref List<StatementToken> tokenList)
         {
-            bool bNeg = false;
+            bool hasNegationGroup = false;
             for (int i = 0; i < tokenList.Count; i++)
             {
                 StatementToken token = tokenList[i];
                 OperationGroup group = token as OperationGroup;
 
                 // Any negation group in the list makes the negation rules apply after the loop.
-                bNeg |= token is NegationGroup;
+                hasNegationGroup |= token is NegationGroup;
 
                 if (group != null)
                 {
                     // Recurse first, so the group's contents are final when it is transformed...
                     if (group.HasTokens)
                     {
-                        List<StatementToken> lst = group.GetTokenList();
-                        this.TransformGroups(group, ref lst);
+                        List<StatementToken> groupTokens = group.GetTokenList();
+                        this.TransformGroups(group, ref groupTokens);
                     }
 
                     // Perform transform...
@@ -358,7 +358,7 @@ namespace Infragistics.SyntaxParsing.Importing
             }
 
             // Apply parent negation rules last...
-            if (bNeg)
+            if (hasNegationGroup)
             {
                 // Inside a conjunction the negation already has its left-hand side, so no new
                 // pairing is made.
@@ -495,9 +495,9 @@ namespace Infragistics.SyntaxParsing.Importing
 
                                     if (replacement == null) replacement = new List<StatementToken>();
 
-                                    StatementToken p = i > 0 ? operators[i - 1] : null;
-                                    if (p != null)
-                                        replacement.Add(p);
+                                    StatementToken leftOperand = i > 0 ? operators[i - 1] : null;
+                                    if (leftOperand != null)
+                                        replacement.Add(leftOperand);
                                 }
                             }
                             else

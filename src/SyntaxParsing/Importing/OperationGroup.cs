@@ -113,23 +113,23 @@ namespace Infragistics.SyntaxParsing.Importing
         /// Removes a redundant plain group around a single typed group; the inner group takes the
         /// outer position.
         /// </summary>
-        internal static OperationGroup Transform(OperationGroup o)
+        internal static OperationGroup Transform(OperationGroup group)
         {
             // if there's only one thing in the tokenList and it is an operation group
             // just return it as we don't need an extra group
-            if (o.TokenType != StatementTokenType.Group || o.tokens == null || o.tokens.Count != 1)
+            if (group.TokenType != StatementTokenType.Group || group.tokens == null || group.tokens.Count != 1)
             {
-                return o;
+                return group;
             }
 
-            OperationGroup tmpOp = o.tokens[0] as OperationGroup;
-            if (tmpOp == null || tmpOp.TokenType == StatementTokenType.Group)
+            OperationGroup innerGroup = group.tokens[0] as OperationGroup;
+            if (innerGroup == null || innerGroup.TokenType == StatementTokenType.Group)
             {
-                return o;
+                return group;
             }
 
-            tmpOp.charPos = o.charPos;
-            return tmpOp;
+            innerGroup.charPos = group.charPos;
+            return innerGroup;
         }
 
         /// <summary>

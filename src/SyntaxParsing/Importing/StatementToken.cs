@@ -341,7 +341,7 @@ namespace Infragistics.SyntaxParsing.Importing
             Dictionary<String, StatementTokenType> operators = importer.Operators;
             StatementToken token = null;
             StatementTokenType tokenType = StatementTokenType.None;
-            String groupOpen;
+            String groupText;
             String groupClose;
             String match = null;
 
@@ -373,14 +373,14 @@ namespace Infragistics.SyntaxParsing.Importing
 										 notation.GroupingBlockClosingSymbol;
 
 							Int32 endBlockCharPos = 0;
-							// groupOpen holds the whole balanced span including both brackets, or
+							// groupText holds the whole balanced span including both brackets, or
 							// is empty when no matching close exists.
-							groupOpen = ParseGroup(op, groupClose, input, out endBlockCharPos);
-							if (!String.IsNullOrEmpty(groupOpen))
+							groupText = ParseGroup(op, groupClose, input, out endBlockCharPos);
+							if (!String.IsNullOrEmpty(groupText))
 							{
 								// Strips the opening and closing symbols, e.g. "(a|b)" with "("
 								// and ")" gives "a|b".
-								match = groupOpen.Substring(op.Length, groupOpen.Length - (op.Length + groupClose.Length));
+								match = groupText.Substring(op.Length, groupText.Length - (op.Length + groupClose.Length));
 								match = match.TrimEnd();
 
 								// Inner positions start just after the opening symbol so child
@@ -388,7 +388,7 @@ namespace Infragistics.SyntaxParsing.Importing
 								Int32 groupCharPos = charPos + op.Length;
 
 								token = Create(statement, tokenType, match, groupCharPos);
-								input = input.Substring(groupOpen.Length);
+								input = input.Substring(groupText.Length);
 
 								// All three group types are created as OperationGroup subclasses,
 								// so this cast holds for them.
@@ -401,14 +401,14 @@ namespace Infragistics.SyntaxParsing.Importing
 									groupToken.Scan(importer, statement, innerCharPos, processGroup);
 								}
 
-								charPos += groupOpen.Length;
+								charPos += groupText.Length;
 								return groupToken;
 							}
 							else
 							{
 								// endBlockCharPos is the offset of the last close symbol looked
 								// at, so the error points near the mismatch.
-								importer.LogError(charPos + endBlockCharPos, ImportErrorReason.GroupingSymbolMismatch, groupOpen);
+								importer.LogError(charPos + endBlockCharPos, ImportErrorReason.GroupingSymbolMismatch, groupText);
 								// After a mismatch the loop goes on to the other operators instead
 								// of returning.
 								break;
@@ -442,23 +442,23 @@ namespace Infragistics.SyntaxParsing.Importing
                 return String.Empty;
             }
 
-            var mm = reClose.Match(input);
+            var closeMatch = reClose.Match(input);
             var matchString = new StringBuilder();
             Int32 matchingClosings = 0;
             Int32 currentIndex = 0;
             Boolean complete = false;
-            while(mm.Success)
+            while(closeMatch.Success)
             {
                 matchingClosings++;
                 // Takes text up to and including the whole close match.
-                var usableString = input.Substring(currentIndex, mm.Index - currentIndex + mm.Length);
-                currentIndex = mm.Index + mm.Length;
+                var usableString = input.Substring(currentIndex, closeMatch.Index - currentIndex + closeMatch.Length);
+                currentIndex = closeMatch.Index + closeMatch.Length;
                 matchString.Append(usableString);
 
                 Int32 matchCount = 0;
                 // Opens are counted again over the text gathered so far each time, so the cost
                 // grows with nesting depth.
-                for (var mo = reOpen.Match(matchString.ToString()); mo.Success; mo = mo.NextMatch())
+                for (var openMatch = reOpen.Match(matchString.ToString()); openMatch.Success; openMatch = openMatch.NextMatch())
                 {
                     matchCount++;
                 }
@@ -471,7 +471,7 @@ namespace Infragistics.SyntaxParsing.Importing
                     break;
                 }
 
-                mm = mm.NextMatch();
+                closeMatch = closeMatch.NextMatch();
             }
 
             // Position in the scanned text at which balancing failed, used for error reporting.
@@ -575,13 +575,13 @@ namespace Infragistics.SyntaxParsing.Importing
             column = 0;
             // The statement's importer comes first, then the token's own importer; with neither,
             // line and column are 0.
-            GrammarImporter tmpImporter = this.statement != null ? this.statement.Importer : importer;
-            if (tmpImporter == null)
+            GrammarImporter lineImporter = this.statement != null ? this.statement.Importer : importer;
+            if (lineImporter == null)
             {
                 return 0;
             }
 
-            return tmpImporter.GetLineNumber(characterPosition, out column);
+            return lineImporter.GetLineNumber(characterPosition, out column);
         }
 
         /// <summary>
