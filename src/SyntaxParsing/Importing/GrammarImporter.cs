@@ -810,7 +810,7 @@ namespace Infragistics.SyntaxParsing.Importing
 			// start of a quoted literal found on the left side, and any value of 0 or more later
 			// logs InvalidAssignment. It is reset to -1 before the right-side phase, where it
 			// records where the end-of-statement symbol was found.
-			int specialSequencePosition = -1;
+			int endOfStatementPosition = -1;
 
 			// Track the terminal symbols in the grammar.
 			//
@@ -880,7 +880,7 @@ namespace Infragistics.SyntaxParsing.Importing
 					{
 						// The start of the literal is used only as a flag for the
 						// InvalidAssignment check after the loop.
-						specialSequencePosition = charPos - token.Text.Length;
+						endOfStatementPosition = charPos - token.Text.Length;
 						left.Add( token );
 					}
 					else
@@ -979,7 +979,7 @@ namespace Infragistics.SyntaxParsing.Importing
 
 			// Are we in an assignment?
 			// Cheap test to see if we are inside of a string.
-			if ( specialSequencePosition >= 0 )
+			if ( endOfStatementPosition >= 0 )
 				this.LogError( charPos, ImportErrorReason.InvalidAssignment );
 
 			// Create the statement type based on what type of statement it will be 
@@ -1006,7 +1006,7 @@ namespace Infragistics.SyntaxParsing.Importing
 			// Phase 2: Here we are trying to identify the right side of the statement (the part after the
 			// '=' symbol.
 			//
-			specialSequencePosition = -1;
+			endOfStatementPosition = -1;
 			// Set only in terminal declaration statements.
 			TerminalSymbolToken termSymbol = null;
 			LiteralStringToken nameStringToken = null;
@@ -1105,7 +1105,7 @@ namespace Infragistics.SyntaxParsing.Importing
 							{
 								// Remember where we found the end of the statement.
 								//
-								specialSequencePosition = charPos;
+								endOfStatementPosition = charPos;
 
 								// Bypass the end of statement operator.
 								// (A statement does not always containe the EOS operator)
@@ -1165,7 +1165,7 @@ namespace Infragistics.SyntaxParsing.Importing
 			// Statement validations before returning.
 			//
 
-			if ( specialSequencePosition < 0 )
+			if ( endOfStatementPosition < 0 )
 			{
 				// Missing end of statement.
 				this.LogError( charPos, ImportErrorReason.MissingEndOfStatement );
@@ -1175,7 +1175,7 @@ namespace Infragistics.SyntaxParsing.Importing
 			if ( right.Count == 0 )
 			{
 				// We have nothing to report.
-				this.LogError( specialSequencePosition, ImportErrorReason.MissingOperand, endOfStatement );
+				this.LogError( endOfStatementPosition, ImportErrorReason.MissingOperand, endOfStatement );
 				return null;
 			}
 
@@ -1213,7 +1213,7 @@ namespace Infragistics.SyntaxParsing.Importing
 			// Set the statement text.  Don't include the whitespace in the input string after the
 			// statement.
 			//
-			int length = specialSequencePosition - statementCharPos;
+			int length = endOfStatementPosition - statementCharPos;
 			// Substring of the original text. statementCharPos and the end position are absolute
 			// offsets into Input, so Text runs from the statement's first non-whitespace character
 			// up to, but not including, the end-of-statement symbol. Example: "a=b;" at offset 0
